@@ -1,0 +1,68 @@
+// Stand-in for the Squid-Box.SevenZipSharp package, which no registry here serves: only the
+// members that Helper.Extract calls. The extraction itself is handed on to SharpCompress, which
+// reads 7z and zip without the 7-Zip library.
+using System;
+using System.IO;
+using System.Linq;
+using SharpCompress.Archives;
+using SharpCompress.Common;
+using SharpCompress.Readers;
+
+namespace SevenZip
+{
+    public abstract class SevenZipBase
+    {
+        /// <summary>
+        /// The path of the 7-Zip library. Kept for the callers; SharpCompress does not load it.
+        /// </summary>
+        public static string LibraryPath { get; private set; }
+
+        public static void SetLibraryPath(string libraryPath) => LibraryPath = libraryPath;
+    }
+
+    public class ProgressEventArgs : EventArgs
+    {
+        public ProgressEventArgs(byte percentDone) => PercentDone = percentDone;
+
+        public byte PercentDone { get; }
+    }
+
+    public sealed class SevenZipExtractor : SevenZipBase, IDisposable
+    {
+        private readonly IArchive archive;
+
+        public SevenZipExtractor(Stream archiveStream) => archive = ArchiveFactory.OpenArchive(archiveStream, new ReaderOptions { LeaveStreamOpen = true });
+
+        /// <summary>
+        /// True keeps the archive's sub-folders; false puts every file straight into the folder.
+        /// </summary>
+        public bool PreserveDirectoryStructure { get; set; } = true;
+
+        public event EventHandler<ProgressEventArgs> Extracting;
+
+        /// <summary>
+        /// Writes every file of the archive under the folder, overwriting files already there,
+        /// and raises Extracting after each one, the last time with 100.
+        /// </summary>
+        public void ExtractArchive(string directory)
+        {
+            Directory.CreateDirectory(directory);
+            var total = archive.Entries.Count(x => !x.IsDirectory);
+            var done = 0;
+            var options = new ExtractionOptions { ExtractFullPath = PreserveDirectoryStructure, Overwrite = true };
+            using (var reader = archive.ExtractAllEntries())
+            {
+                while (reader.MoveToNextEntry())
+                {
+                    if (reader.Entry.IsDirectory) continue;
+                    reader.WriteEntryToDirectory(directory, options);
+                    Extracting?.Invoke(this, new ProgressEventArgs((byte)(++done * 100 / total)));
+                }
+            }
+            if (total == 0)
+                Extracting?.Invoke(this, new ProgressEventArgs(100));
+        }
+
+        public void Dispose() => archive.Dispose();
+    }
+}
