@@ -4,7 +4,6 @@ using System.Net;
 using System.Windows.Interop;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using System.Timers;
-using Microsoft.WindowsAPICodePack.Taskbar;
 using System.Linq;
 using System.Windows.Controls;
 using System.Diagnostics;

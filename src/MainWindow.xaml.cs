@@ -112,7 +112,7 @@ namespace NorteZo
                             await Task.Delay(400);
                             var rnd = new RoundView();
                             Page = rnd;
-                            rnd.StartInstall(isOverlap: false, isUpdate: true);
+                            rnd.StartInstall(false);
                         }
                         else if (Helper.Args[0] == "Overlap")
                         {
@@ -124,7 +124,7 @@ namespace NorteZo
                             await Task.Delay(400);
                             var rnd = new RoundView();
                             Page = rnd;
-                            rnd.StartInstall(isOverlap: true, isUpdate: true);
+                            rnd.StartInstall(true);
                         }
 
                     }

@@ -9,7 +9,7 @@ namespace IWshRuntimeLibrary
     /// COM interface for a Windows Script Host shortcut; members bind by these DispIds and Guid, so
     /// changing either breaks calls into the shell object.
     /// </summary>
-    [DefaultMember("FullName"), Guid("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B"), TypeIdentifier, ComImport]
+    [DefaultMember("FullName"), Guid("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeIdentifier, ComImport]
     public interface IWshShortcut
     {
         /// <summary>
