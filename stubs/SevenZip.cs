@@ -47,19 +47,33 @@ namespace SevenZip
         public void ExtractArchive(string directory)
         {
             Directory.CreateDirectory(directory);
-            var total = archive.Entries.Count(x => !x.IsDirectory);
-            var done = 0;
+            var entries = archive.Entries.Where(x => !x.IsDirectory).ToList();
             var options = new ExtractionOptions { ExtractFullPath = PreserveDirectoryStructure, Overwrite = true };
-            using (var reader = archive.ExtractAllEntries())
+            var done = 0;
+            void Write(Action write)
             {
-                while (reader.MoveToNextEntry())
+                write();
+                Extracting?.Invoke(this, new ProgressEventArgs((byte)(++done * 100 / entries.Count)));
+            }
+
+            // Solid and 7z archives are read in one pass; the others entry by entry.
+            if (archive.IsSolid || archive.Type == ArchiveType.SevenZip)
+            {
+                using (var reader = archive.ExtractAllEntries())
                 {
-                    if (reader.Entry.IsDirectory) continue;
-                    reader.WriteEntryToDirectory(directory, options);
-                    Extracting?.Invoke(this, new ProgressEventArgs((byte)(++done * 100 / total)));
+                    while (reader.MoveToNextEntry())
+                    {
+                        if (!reader.Entry.IsDirectory)
+                            Write(() => reader.WriteEntryToDirectory(directory, options));
+                    }
                 }
             }
-            if (total == 0)
+            else
+            {
+                foreach (var entry in entries)
+                    Write(() => entry.WriteToDirectory(directory, options));
+            }
+            if (entries.Count == 0)
                 Extracting?.Invoke(this, new ProgressEventArgs(100));
         }
 
