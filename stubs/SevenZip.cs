@@ -13,11 +13,11 @@ namespace SevenZip
     public abstract class SevenZipBase
     {
         /// <summary>
-        /// The path of the 7-Zip library. Kept for the callers; SharpCompress does not load it.
+        /// SharpCompress does not load the 7-Zip library, so the path is not used.
         /// </summary>
-        public static string LibraryPath { get; private set; }
-
-        public static void SetLibraryPath(string libraryPath) => LibraryPath = libraryPath;
+        public static void SetLibraryPath(string libraryPath)
+        {
+        }
     }
 
     public class ProgressEventArgs : EventArgs
