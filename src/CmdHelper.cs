@@ -22,15 +22,15 @@ namespace NorteZo
                 RedirectStandardOutput = true,
                 CreateNoWindow = true
             };
-            var process = new Process { StartInfo = psi };
+            using var process = new Process { StartInfo = psi };
 
             process.Start();
-            // Standard error is read to the end before standard output. A command that fills the
-            // output pipe first can block here, since neither stream is drained concurrently.
+            // Standard output is drained while standard error is read, so neither pipe can fill up.
+            var output = process.StandardOutput.ReadToEndAsync();
             string err = process.StandardError.ReadToEnd();
             if (!string.IsNullOrEmpty(err))
                 throw new Exception(err);
-            string s = process.StandardOutput.ReadToEnd();//输出
+            string s = output.Result;//输出
             process.Close();
             return s;
         }
