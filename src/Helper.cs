@@ -321,12 +321,13 @@ namespace NorteZo
             // Progress reports only the percentage, and the size strings are empty. The timeout is
             // 600 seconds for the whole request.
             var processMessageHander = new ProgressMessageHandler(new HttpClientHandler());
-            var httpClient = new HttpClient(processMessageHander);
+            using var httpClient = new HttpClient(processMessageHander);
             httpClient.Timeout = TimeSpan.FromSeconds(600);
             processMessageHander.HttpReceiveProgress += download_ProgressChanged;
             try
             {
                 var res = await httpClient.GetAsync(address);
+                res.EnsureSuccessStatusCode();
                 return await res.Content.ReadAsByteArrayAsync();
             }
             finally
