@@ -4,7 +4,9 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
+using System.Runtime.Versioning;
 using System.Text;
 using System.Threading.Tasks;
 using NorteZo;
@@ -22,6 +24,9 @@ public class HelperTests
         using (Serve(Zip("v1"), out var url))
             package = await Helper.ExDownloadBytesAsync(url, (m, v, p) => downloadProgress.Add(p));
         Assert.Equal(100, downloadProgress.Last());
+        // An error status, here the listener's own not found, is a failed download.
+        using (Serve(Zip("v1"), out var url))
+            await Assert.ThrowsAsync<HttpRequestException>(() => Helper.ExDownloadBytesAsync(url.Replace("/file", "/missing"), null));
 
         var extractProgress = new List<int>();
         Helper.Extract(new MemoryStream(package), folder, p => extractProgress.Add(p));
@@ -62,6 +67,18 @@ public class HelperTests
 
         Assert.True(Helper.IsDirectoryWritable(folder));
         Assert.False(Helper.IsDirectoryWritable(Path.Combine(folder, "missing")));
+    }
+
+    [Fact, SupportedOSPlatform("linux")]
+    public async Task RunCmdReadsOutputLongerThanThePipeHolds()
+    {
+        // cmd.exe is Windows only: here a shell script of that name runs the command.
+        var bin = Directory.CreateTempSubdirectory().FullName;
+        File.WriteAllText(Path.Combine(bin, "cmd.exe"), "#!/bin/sh\nshift\nexec sh -c \"$*\"\n");
+        File.SetUnixFileMode(Path.Combine(bin, "cmd.exe"), UnixFileMode.UserRead | UnixFileMode.UserExecute);
+        Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+        var output = await Task.Run(() => CmdHelper.RunCmd("seq 100000")).WaitAsync(TimeSpan.FromSeconds(30));
+        Assert.EndsWith("\n100000\n", output);
     }
 
     private static byte[] Zip(string config)
