@@ -28,7 +28,7 @@ namespace NorteZo
             if (fileName.IndexOfAny(new[] { '"', '%' }) >= 0) return;
             // Three pings to loopback, one second apart, give roughly two seconds of delay before
             // DEL runs.
-            var info = new ProcessStartInfo("cmd.exe", @"/c ping 127.1 -n 3 >nul&DEL /f /s /q " + '\"' + fileName + '\"')
+            var info = new ProcessStartInfo("cmd.exe", @"/c ping 127.1 -n 3 >nul&DEL /f /q " + '\"' + fileName + '\"')
             {
                 WindowStyle = ProcessWindowStyle.Normal,
                 CreateNoWindow = true
