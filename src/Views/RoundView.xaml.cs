@@ -87,7 +87,7 @@ namespace NorteZo.Views
                             ProgressValue = p;
                         });
                         ProgressVisibility = Visibility.Collapsed;
-                        var process = Process.Start(fileName, "/silent /install");
+                        using var process = Process.Start(fileName, "/silent /install");
                         process.WaitForExit();
                         try
                         {
