@@ -22,11 +22,12 @@ public class HelperTests
         var downloadProgress = new List<int>();
         byte[] package;
         using (Serve(Zip("v1"), out var url))
+        {
             package = await Helper.ExDownloadBytesAsync(url, (m, v, p) => downloadProgress.Add(p));
-        Assert.Equal(100, downloadProgress.Last());
-        // An error status, here the listener's own not found, is a failed download.
-        using (Serve(Zip("v1"), out var url))
+            // An error status, here the listener's own not found, is a failed download.
             await Assert.ThrowsAsync<HttpRequestException>(() => Helper.ExDownloadBytesAsync(url.Replace("/file", "/missing"), null));
+        }
+        Assert.Equal(100, downloadProgress.Last());
 
         var extractProgress = new List<int>();
         Helper.Extract(new MemoryStream(package), folder, p => extractProgress.Add(p));
@@ -74,8 +75,9 @@ public class HelperTests
     {
         // cmd.exe is Windows only: here a shell script of that name runs the command.
         var bin = Directory.CreateTempSubdirectory().FullName;
-        File.WriteAllText(Path.Combine(bin, "cmd.exe"), "#!/bin/sh\nshift\nexec sh -c \"$*\"\n");
-        File.SetUnixFileMode(Path.Combine(bin, "cmd.exe"), UnixFileMode.UserRead | UnixFileMode.UserExecute);
+        var cmd = Path.Combine(bin, "cmd.exe");
+        File.WriteAllText(cmd, "#!/bin/sh\nshift\nexec sh -c \"$*\"\n");
+        File.SetUnixFileMode(cmd, UnixFileMode.UserRead | UnixFileMode.UserExecute);
         Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
         var output = await Task.Run(() => CmdHelper.RunCmd("seq 100000")).WaitAsync(TimeSpan.FromSeconds(30));
         Assert.EndsWith("\n100000\n", output);
