@@ -39,14 +39,14 @@ namespace NorteZo
             {
                 using (RegistryKey shellKey = key.OpenSubKey("shell", true) ?? key.CreateSubKey("shell"))
                 {
-                    using (RegistryKey uuuu = shellKey.CreateSubKey(keyName))
+                    using (RegistryKey menuKey = shellKey.CreateSubKey(keyName))
                     {
-                        uuuu.SetValue("Icon", exePath);
-                        uuuu.SetValue("MUIVerb", title);
+                        menuKey.SetValue("Icon", exePath);
+                        menuKey.SetValue("MUIVerb", title);
 
                         // SubCommands names verbs in the Explorer CommandStore, so RegistrySubMenu
                         // must register them first.
-                        uuuu.SetValue("SubCommands", subMenus);
+                        menuKey.SetValue("SubCommands", subMenus);
                     }
                 }
 
@@ -62,10 +62,10 @@ namespace NorteZo
             {
                 foreach (var item in subMenus)
                 {
-                    using (RegistryKey uuuu = key.CreateSubKey(item.KeyName))
+                    using (RegistryKey menuKey = key.CreateSubKey(item.KeyName))
                     {
-                        uuuu.SetValue("MUIVerb", item.Title);
-                        using (RegistryKey comKey = uuuu.CreateSubKey("command"))
+                        menuKey.SetValue("MUIVerb", item.Title);
+                        using (RegistryKey comKey = menuKey.CreateSubKey("command"))
                         {
                             comKey.SetValue("", item.CommandString);
                         }
