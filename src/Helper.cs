@@ -169,7 +169,7 @@ namespace NorteZo
                 using (var key = regKey.CreateSubKey(name))
                 {
                     key.SetValue("", title);
-                    key.SetValue($"URL Protocol", "");
+                    key.SetValue("URL Protocol", "");
                     using (var key2 = key.CreateSubKey(@"DefaultIcon"))
                     {
                         key2.SetValue("", path);

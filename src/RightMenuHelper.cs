@@ -10,10 +10,10 @@ namespace NorteZo
         {
             var subMenus = new List<SubMenuItem>
             {
-                new SubMenuItem{ KeyName = $"NorteZo.SearchImage", Title = "以图搜图", CommandString=$"\"{exePath}\" explorer -a SearchImage -p \"%1\"", Types = new List<string> { "*" }},
-                new SubMenuItem{ KeyName = $"NorteZo.SingleRuku", Title = "单个入库", CommandString=$"\"{exePath}\" explorer -a SingleRuku -p \"%1\"", Types = new List<string> { "*","directory" }},
-                new SubMenuItem{ KeyName = $"NorteZo.MultipleRuku", Title = "批量入库", CommandString=$"\"{exePath}\" explorer -a MultipleRuku -p \"%1\"", Types = new List<string> { "directory" }},
-                new SubMenuItem{ KeyName = $"NorteZo.Open", Title = "打开青云库", CommandString=$"\"{exePath}\"", Types = new List<string>()},
+                new SubMenuItem{ KeyName = "NorteZo.SearchImage", Title = "以图搜图", CommandString=$"\"{exePath}\" explorer -a SearchImage -p \"%1\"", Types = new List<string> { "*" }},
+                new SubMenuItem{ KeyName = "NorteZo.SingleRuku", Title = "单个入库", CommandString=$"\"{exePath}\" explorer -a SingleRuku -p \"%1\"", Types = new List<string> { "*","directory" }},
+                new SubMenuItem{ KeyName = "NorteZo.MultipleRuku", Title = "批量入库", CommandString=$"\"{exePath}\" explorer -a MultipleRuku -p \"%1\"", Types = new List<string> { "directory" }},
+                new SubMenuItem{ KeyName = "NorteZo.Open", Title = "打开青云库", CommandString=$"\"{exePath}\"", Types = new List<string>()},
             };
 
             RegistrySubMenu(subMenus);
