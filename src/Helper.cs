@@ -320,10 +320,10 @@ namespace NorteZo
             }
             // Progress reports only the percentage, and the size strings are empty. The timeout is
             // 600 seconds for the whole request.
-            var processMessageHander = new ProgressMessageHandler(new HttpClientHandler());
-            using var httpClient = new HttpClient(processMessageHander);
+            var progressMessageHandler = new ProgressMessageHandler(new HttpClientHandler());
+            using var httpClient = new HttpClient(progressMessageHandler);
             httpClient.Timeout = TimeSpan.FromSeconds(600);
-            processMessageHander.HttpReceiveProgress += download_ProgressChanged;
+            progressMessageHandler.HttpReceiveProgress += download_ProgressChanged;
             try
             {
                 var res = await httpClient.GetAsync(address);
@@ -332,7 +332,7 @@ namespace NorteZo
             }
             finally
             {
-                processMessageHander.HttpReceiveProgress -= download_ProgressChanged;
+                progressMessageHandler.HttpReceiveProgress -= download_ProgressChanged;
 
             }
 
