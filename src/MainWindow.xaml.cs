@@ -76,9 +76,9 @@ namespace NorteZo
                     }));
                     await Task.Delay(400);
                 }
-                var vm = new ErrorView();
-                this.Page = vm;
-                vm.Message = e2.Message + "\n" + e2.StackTrace;
+                var errorView = new ErrorView();
+                this.Page = errorView;
+                errorView.Message = e2.Message + "\n" + e2.StackTrace;
             }
         }
         private async Task Init()
@@ -110,9 +110,9 @@ namespace NorteZo
                                 return VisualStateManager.GoToElementState(StartV.grd, "UnLoad", true);
                             }));
                             await Task.Delay(400);
-                            var rnd = new RoundView();
-                            Page = rnd;
-                            rnd.StartInstall(false);
+                            var roundView = new RoundView();
+                            Page = roundView;
+                            roundView.StartInstall(false);
                         }
                         else if (Helper.Args[0] == "Overlap")
                         {
@@ -122,9 +122,9 @@ namespace NorteZo
                                 return VisualStateManager.GoToElementState(StartV.grd, "UnLoad", true);
                             }));
                             await Task.Delay(400);
-                            var rnd = new RoundView();
-                            Page = rnd;
-                            rnd.StartInstall(true);
+                            var roundView = new RoundView();
+                            Page = roundView;
+                            roundView.StartInstall(true);
                         }
 
                     }
@@ -133,10 +133,10 @@ namespace NorteZo
                     // With no arguments, a machine-level variable naming an existing folder means
                     // a prior install, so the user chooses a mode. Otherwise the user chooses a
                     // path.
-                    var foldera = Environment.GetEnvironmentVariable("NorteZo", EnvironmentVariableTarget.Machine);
-                    if (!string.IsNullOrEmpty(foldera) && Directory.Exists(foldera))
+                    var folder = Environment.GetEnvironmentVariable("NorteZo", EnvironmentVariableTarget.Machine);
+                    if (!string.IsNullOrEmpty(folder) && Directory.Exists(folder))
                     {
-                        Helper.InstallFolder = foldera;
+                        Helper.InstallFolder = folder;
                         Dispatcher.Invoke(new Func<bool>(() =>
                         {
                             return VisualStateManager.GoToElementState(StartV.grd, "UnLoad", true);

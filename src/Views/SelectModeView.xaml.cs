@@ -21,10 +21,10 @@ namespace NorteZo.Views
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            var V = new RoundView();
-            Helper.MainV.Page = V;
+            var roundView = new RoundView();
+            Helper.MainV.Page = roundView;
 
-            V.StartInstall(true, true);
+            roundView.StartInstall(true, true);
         }
 
         private void Button_Click_1(object sender, RoutedEventArgs e)

@@ -44,10 +44,10 @@ namespace NorteZo.Views
             }
 
             Helper.InstallFolder = InstallPath;
-            var V = new RoundView();
-            Helper.MainV.Page = V;
+            var roundView = new RoundView();
+            Helper.MainV.Page = roundView;
 
-            V.StartInstall(true, IsCreatDesktopLink);
+            roundView.StartInstall(true, IsCreatDesktopLink);
         }
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
