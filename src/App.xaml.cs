@@ -31,7 +31,7 @@ namespace NorteZo
             Helper.Args = e.Args; //保存
 
             // Accepts a server certificate only when it has no policy errors.
-            ServicePointManager.ServerCertificateValidationCallback += new System.Net.Security.RemoteCertificateValidationCallback((a, b, c, d) => { return d == System.Net.Security.SslPolicyErrors.None; });
+            ServicePointManager.ServerCertificateValidationCallback += (sender, certificate, chain, sslPolicyErrors) => { return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None; };
 
             base.OnStartup(e);
         }
